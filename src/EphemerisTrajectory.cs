@@ -36,6 +36,15 @@ public readonly partial struct EphemerisTrajectory
     }
 
     /// <summary>
+    /// Draws the recorded path around the body: a line between each pair of consecutive data lines' positions.
+    /// </summary>
+    public void DrawTrajectory(Viewport viewport, IParentBody body, byte4 colour)
+    {
+        for (int i = 1; i < _trajectory.Count; i++)
+            viewport.DrawLine(body, _trajectory[i - 1].Position, _trajectory[i].Position, colour);
+    }
+
+    /// <summary>
     /// A data line is a timestamp with optional milliseconds followed by at least six signed
     /// decimal numbers; header and comment lines fail this and are skipped.
     /// </summary>

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using Brutal.Numerics;
-using Brutal.Pointers;
 using HarmonyLib;
 using KSA;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection.Emit;
 using Brutal.Numerics;
-using Brutal.Pointers;
 using HarmonyLib;
 using KSA;
 
