@@ -56,7 +56,7 @@ public static unsafe class ImGui
         return true;
     }
 
-    public static void End() => _windowTyped = false;
+    public static void End() { }
 
     /// <summary>True in a frame in which a text field of the current window was typed into.</summary>
     public static bool IsWindowFocused() => _windowTyped;

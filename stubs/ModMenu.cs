@@ -2,7 +2,7 @@
 namespace ModMenu;
 
 [AttributeUsage(AttributeTargets.Method)]
-public class ModMenuEntryAttribute(string name) : Attribute
+public class ModMenuEntryAttribute : Attribute
 {
-    public string Name { get; } = name;
+    public ModMenuEntryAttribute(string name) { }
 }
