@@ -39,7 +39,7 @@ public class MainWindow
             Ephemeris is not { } ephemeris ||
             ParentBody is not { } body) return;
 
-        if (ephemeris.OrbitForTime(time, body, Program.ControlledVehicle!.Orbit.OrbitLineColor) is not { } targetOrbit) return;
+        if (ephemeris.OrbitForTime(time, body, Program.ControlledVehicle.Orbit.OrbitLineColor) is not { } targetOrbit) return;
 
         // Game time is seconds since the game epoch, e.g. one day after it gives 86400.
         SimTime t = new((time - OemLoader.KsaEpoch).TotalSeconds);
@@ -83,7 +83,7 @@ public class MainWindow
 
         // Teleport comes after the universe advance so the vehicle orbit is not propagated again
         // by the step.
-        Program.ControlledVehicle!.Teleport(targetOrbit, rotation: null, angularVelocity: null);
+        Program.ControlledVehicle.Teleport(targetOrbit, rotation: null, angularVelocity: null);
 
         DefaultCategory.Log.Debug($"OemLoader: Jumped to time {time} from ephemeris");
     }

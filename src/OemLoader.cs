@@ -35,7 +35,7 @@ public class OemLoader
         }
         else
         {
-            DefaultCategory.Log.Warning($"OemLoader: created multiple mod instances");
+            DefaultCategory.Log.Warning("OemLoader: created multiple mod instances");
         }
     }
 

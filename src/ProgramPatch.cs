@@ -1,5 +1,3 @@
-using System.Linq.Expressions;
-using Brutal.Numerics;
 using HarmonyLib;
 using KSA;
 

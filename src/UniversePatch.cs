@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq.Expressions;
 using System.Reflection.Emit;
-using Brutal.Numerics;
 using HarmonyLib;
 using KSA;
 
