@@ -137,21 +137,21 @@ public class MainWindow
                 ImGui.TextColored(new(0.863f, 0.196f, 0.184f, 1f), _errorMessage);
             }
 
-            if (Ephemeris is { } eph2)
+            if (Ephemeris is { } ephemeris)
             {
                 if (Program.ControlledVehicle != null)
                 {
-                    ImGui.Text($"Loaded ephemeris valid from {eph2.StartTime} to {eph2.EndTime}");
+                    ImGui.Text($"Loaded ephemeris valid from {ephemeris.StartTime} to {ephemeris.EndTime}");
                     ImGui.Checkbox("Draw trajectory", ref DrawRealTrajectory);
 
                     var now = DateTime.UtcNow;
                     // Offered only when the current time falls inside the recorded span.
-                    if (eph2.StartTime <= now && now <= eph2.EndTime)
+                    if (ephemeris.StartTime <= now && now <= ephemeris.EndTime)
                     {
                         if (ImGui.Button("Go to now")) GoToTime(now);
                     }
 
-                    long minTime = eph2.StartTime.Ticks, maxTime = eph2.EndTime.Ticks;
+                    long minTime = ephemeris.StartTime.Ticks, maxTime = ephemeris.EndTime.Ticks;
                     unsafe
                     {
                         fixed (long* sliderTicks = &_sliderTicks)

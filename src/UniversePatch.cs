@@ -29,16 +29,13 @@ internal static class UniversePatch
     [HarmonyPrefix]
     static void OnPreRenderPrefix(Viewport inViewport)
     {
-        var window = OemLoader.Instance?.Window;
-        var body = window?.ParentBody;
-
         // Draws only when the window exists, a parent body is known, an ephemeris is loaded and
         // drawing is enabled.
-        if (window is not { } win ||
-            body is not { } b ||
-            win.Ephemeris is not { } ephem ||
-            !win.DrawRealTrajectory) return;
+        if (OemLoader.Instance?.Window is not { } window ||
+            window.ParentBody is not { } body ||
+            window.Ephemeris is not { } ephemeris ||
+            !window.DrawRealTrajectory) return;
 
-        ephem.DrawTrajectory(inViewport, b, new(0, 55, 255, 255));
+        ephemeris.DrawTrajectory(inViewport, body, new(0, 55, 255, 255));
     }
 }
